@@ -42,6 +42,7 @@ public struct Quaternion
     // Unity turns about z, then x, then y, as yaw-pitch-roll does.
     public static Quaternion Euler(float x, float y, float z) =>
         new(N.Quaternion.CreateFromYawPitchRoll(y * Deg, x * Deg, z * Deg));
+    // CreateWorld's third row is minus the forward it is given: the row (0, 0, 1) turns onto.
     public static Quaternion LookRotation(Vector3 forward) => new(N.Quaternion.CreateFromRotationMatrix(
         N.Matrix4x4.CreateWorld(N.Vector3.Zero, -forward.Sys, N.Vector3.UnitY)));
     public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => new(N.Quaternion.Lerp(a.q, b.q, Math.Clamp(t, 0, 1)));
