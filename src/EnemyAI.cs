@@ -78,9 +78,8 @@ public class EnemyAI : MonoBehaviour
         else
         {
             Move();
+            HandleStuck();
         }
-
-        HandleStuck();
     }
 
     // ================= MOVEMENT =================
@@ -190,8 +189,8 @@ public class EnemyAI : MonoBehaviour
     // ================= ANTI STUCK =================
     void HandleStuck()
     {
-        // A squared threshold of 0.001 is about 0.03 units of movement per frame.
-        if ((transform.position - lastPosition).sqrMagnitude < 0.001f)
+        // Under 1.9 units a second (0.03 a frame at 60 fps) counts as stuck at any frame rate.
+        if ((transform.position - lastPosition).magnitude < 1.9f * Time.deltaTime)
             stuckTimer += Time.deltaTime;
         else
             stuckTimer = 0f;

@@ -64,6 +64,7 @@ public class EnemyAITests
         Assert.Equal(40, health.health.Value);
         Engine.Frame(1.5f);
         Assert.Equal(0, health.health.Value);
+        Assert.False(Param(ai, "Jump"));
     }
 
     [Fact]
@@ -112,6 +113,9 @@ public class EnemyAITests
         Vector3 hop = ai.transform.position;
         Assert.True(Param(ai, "Jump") && hop.y == 0);
         Assert.InRange(hop.magnitude, 1e-4f, 2f);
+        var runner = Enemy(0, 0, 20, Thing(0, 0, 30));
+        for (int i = 0; i < 200; i++) Engine.Frame(1 / 120f);
+        Assert.False(Param(runner, "Jump"));
     }
 
     [Fact]
