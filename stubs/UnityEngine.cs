@@ -136,7 +136,7 @@ public static class Physics
         float nearest = float.PositiveInfinity;
         foreach (Collider c in All(layerMask))
         {
-                N.Vector3 t1 = (c.Min - o) / d, t2 = (c.Max - o) / d, near = N.Vector3.Min(t1, t2), far = N.Vector3.Max(t1, t2);
+            N.Vector3 t1 = (c.Min - o) / d, t2 = (c.Max - o) / d, near = N.Vector3.Min(t1, t2), far = N.Vector3.Max(t1, t2);
             float enter = Math.Max(near.X, Math.Max(near.Y, near.Z)), exit = Math.Min(far.X, Math.Min(far.Y, far.Z));
             // A box entered behind the origin holds it and is not hit.
             if (enter >= 0 && enter <= exit) nearest = Math.Min(nearest, enter);
